@@ -6,7 +6,6 @@ using System.IO;
 using Migration;
 using Migration.Classes;
 using Telerik.Sitefinity.Services.Migration;
-using Telerik.Sitefinity.Services.Migration.Service;
 
 [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
 public class MigrationService : IMigrationService

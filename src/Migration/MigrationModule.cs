@@ -10,6 +10,7 @@ using System.Web.Security;
 using System.Xml;
 using Migration.Classes;
 using Migration.Migration;
+using Telerik.Sitefinity;
 using Telerik.Sitefinity.Abstractions;
 using Telerik.Sitefinity.Configuration;
 using Telerik.Sitefinity.Data;

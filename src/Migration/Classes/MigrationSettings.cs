@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using System.Web.UI;
 using Telerik.Sitefinity.Data;
 using Telerik.Sitefinity.Modules.Pages.Configuration;
-using Telerik.Sitefinity.Modules.Libraries.Configuration;
 
 namespace Migration.Classes
 {
