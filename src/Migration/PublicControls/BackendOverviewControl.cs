@@ -68,7 +68,7 @@ namespace Migration.PublicControls
   function call(method, params) {
     var query = Object.keys(params || {}).map(function (k) { return k + '=' + encodeURIComponent(params[k]); }).join('&');
     return fetch(service + method + (query ? '?' + query : '')).then(function (r) { return r.text(); })
-      .then(function (t) { return t ? JSON.parse(t)[method + 'Result'] : null; });
+      .then(function (t) { return t.charAt(0) === '{' ? JSON.parse(t)[method + 'Result'] : null; });
   }
   var running = false;
   function showLog() {
