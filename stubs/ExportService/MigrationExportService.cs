@@ -51,7 +51,7 @@ namespace ExportService
         }
     }
 
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, IncludeExceptionDetailInFaults = true)]
     public class MigrationExportService : IMigrationExportService
     {
         private readonly OldSite m_Site;
@@ -96,21 +96,20 @@ namespace ExportService
             return Reply(ids.Select(id => new MigrationItemContentDefinition { Id = id }).ToList());
         }
 
-        /// <summary>
-        /// Answers with the item whose id the request names, or a fault when none has it.
-        /// </summary>
         private static Message Single<T>(Message request, IEnumerable<T> items, Func<T, Guid> id)
         {
-            Guid wanted = request.GetBody<MigrationItemContentDefinition>().Id;
-            return Reply(Find(items, id, wanted));
+            return Reply(Find(items, id, request.GetBody<MigrationItemContentDefinition>().Id));
         }
 
+        /// <summary>
+        /// The item with the wanted id; when none has it, the reply is a fault naming the id.
+        /// </summary>
         private static T Find<T>(IEnumerable<T> items, Func<T, Guid> id, Guid wanted)
         {
             foreach (T item in items)
                 if (id(item) == wanted)
                     return item;
-            throw new FaultException<ExceptionDetail>(new ExceptionDetail(new KeyNotFoundException(String.Format("No {0} has id {1}.", typeof(T).Name, wanted))), "Item not found");
+            throw new KeyNotFoundException(String.Format("No {0} has id {1}.", typeof(T).Name, wanted));
         }
 
         public string Ping()
