@@ -21,9 +21,9 @@ namespace Telerik.Sitefinity
 {
     public static class App
     {
-        public static FluentSitefinity WorkWith()
+        public static FluentFacade WorkWith()
         {
-            return new FluentSitefinity();
+            return new FluentFacade();
         }
     }
 }
@@ -33,7 +33,7 @@ namespace Telerik.Sitefinity.Fluent
     /// <summary>
     /// Works on the default providers; page changes are saved as they are made and on Dispose.
     /// </summary>
-    public class FluentSitefinity : IDisposable
+    public class FluentFacade : IDisposable
     {
         private readonly PageManager m_PageManager = PageManager.GetManager();
 

@@ -28,7 +28,9 @@ namespace Migration.Tests
 
             string closed = "http://127.0.0.1:" + Site.FreePort() + "/";
             Assert.Null(m_Site.Service().GetMigrationCounts(closed));
-            Assert.Contains("Could not find <b>" + closed + "MigrationExportService.svc</b>", m_Site.Service().GetLog());
+            string log = m_Site.Service().GetLog();
+            Assert.Contains("Could not find <b>" + closed + "MigrationExportService.svc</b>", log);
+            Assert.DoesNotContain("Getting content counts", log);
             Assert.Equal("FAIL", m_Site.Start("Migrate_Roles", siteUrl: closed));
         }
 
