@@ -25,10 +25,17 @@ case "${1:-start}" in
     *) echo "usage: $0 start|stop" >&2; exit 2 ;;
 esac
 
+for tool in mono fastcgi-mono-server4 nginx curl; do
+    if ! command -v "$tool" > /dev/null; then
+        apt-get update -qq
+        DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete mono-fastcgi-server4 nginx-light curl > /dev/null
+        break
+    fi
+done
 dotnet build stubs/Host/Host.csproj -nologo -v q
 dotnet build stubs/ExportService/ExportService.csproj -nologo -v q
 rm -rf "$www" "$run/tmp"
-mkdir -p "$www/bin" "$run/tmp"
+mkdir -p "$www/bin" "$www/App_Data/Sitefinity/Logs" "$run/tmp"
 chmod 777 "$run/tmp"
 cp stubs/Host/bin/Debug/net48/*.dll "$www/bin/"
 cp stubs/Host/Web.config stubs/Host/Global.asax stubs/Host/Backend.aspx src/MigrationService.svc "$www/"
