@@ -4,11 +4,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Telerik.Sitefinity.Blogs.Model;
 using Telerik.Sitefinity.Data;
 using Telerik.Sitefinity.GenericContent.Model;
-using Telerik.Sitefinity.Libraries.Model;
-using Telerik.Sitefinity.Metadata.Model;
 using Telerik.Sitefinity.Model;
 using Telerik.Sitefinity.Security.Model;
 using Telerik.Sitefinity.Taxonomies.Model;

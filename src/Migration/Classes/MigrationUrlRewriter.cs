@@ -105,7 +105,13 @@ namespace Migration.Classes
         public static string RewriteTemplateUrls()
         {
             CheckManagers();
-            int count = m_PageManager.GetTemplates().ToList().Count(t => RewriteControls(t.Controls));
+            int count = 0;
+            foreach (PageTemplate template in m_PageManager.GetTemplates())
+            {
+                if (RewriteControls(template.Controls))
+                    count++;
+            }
+
             return string.Format("Rewrote links in <b>{0}</b> template(s).<br/>", count);
         }
 
@@ -115,7 +121,13 @@ namespace Migration.Classes
         /// <returns>The log line with the number of pages changed</returns>
         public static string RewritePageUrls()
         {
-            int count = MigrationSettings.CreatedPages.Count(p => RewriteControls(p.Controls));
+            int count = 0;
+            foreach (PageData page in MigrationSettings.CreatedPages)
+            {
+                if (RewriteControls(page.Controls))
+                    count++;
+            }
+
             return string.Format("Rewrote links in <b>{0}</b> page(s).<br/>", count);
         }
 
