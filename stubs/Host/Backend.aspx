@@ -1,3 +1,4 @@
+<%-- Stand-in for the host CMS's web application: the backend page that shows the controls Install placed on it. Not the host's code. --%>
 <%@ Page Language="C#" Inherits="Host.BackendPage" %>
 <!DOCTYPE html>
 <html>

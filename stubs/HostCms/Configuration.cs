@@ -13,7 +13,7 @@ namespace Telerik.Sitefinity.Configuration
     public class ConfigManager
     {
         private static readonly Dictionary<Type, ConfigSection> s_Sections = new Dictionary<Type, ConfigSection>();
-        private static readonly DataProviderBase s_Provider = new DataProviderBase { Name = "Config" };
+        private static readonly DataProviderBase s_Provider = new DataProviderBase();
 
         public DataProviderBase Provider
         {
@@ -47,10 +47,7 @@ namespace Telerik.Sitefinity.Configuration
     {
         protected ConfigElement(ConfigElement parent)
         {
-            Parent = parent;
         }
-
-        public ConfigElement Parent { get; private set; }
 
         /// <summary>
         /// The key under which a dictionary of elements holds this element.

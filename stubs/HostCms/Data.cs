@@ -69,8 +69,6 @@ namespace Telerik.Sitefinity.Data
     {
         internal readonly List<object> Items = new List<object>();
 
-        public string Name { get; internal set; }
-
         public bool SuppressSecurityChecks { get; set; }
     }
 
@@ -101,7 +99,7 @@ namespace Telerik.Sitefinity.Data
                 DataProviderBase provider;
                 if (!s_Providers.TryGetValue(name, out provider))
                 {
-                    s_Providers[name] = provider = new DataProviderBase { Name = name };
+                    s_Providers[name] = provider = new DataProviderBase();
                     manager.Provider = provider;
                     manager.Seed();
                     manager.SaveChanges();

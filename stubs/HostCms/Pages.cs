@@ -54,7 +54,6 @@ namespace Telerik.Sitefinity.Pages.Model
         public PageTemplate Template;
         public List<PageControl> Controls = new List<PageControl>();
         public ContentLifecycleStatus Status;
-        public PageNode NavigationNode;
     }
 
     public class PageDraft
@@ -126,7 +125,6 @@ namespace Telerik.Sitefinity.Modules.Pages
         {
             PageNode node = CreatePageNode(parent, id);
             node.Page = CreateItem<PageData>(Guid.Empty);
-            node.Page.NavigationNode = node;
             return node;
         }
 
@@ -194,11 +192,8 @@ namespace Telerik.Sitefinity.Services
 
         public abstract Guid LandingPageId { get; }
 
-        public ModuleSettings Settings { get; private set; }
-
         public virtual void Initialize(ModuleSettings settings)
         {
-            Settings = settings;
         }
 
         public abstract void Install(SiteInitializer initializer);

@@ -115,7 +115,6 @@ namespace Migration.Tests
 
             PageControl block = Assert.Single(ImportUserControlPage("~/UserControls/Missing.ascx", true, false).Controls);
             Assert.Contains("~/UserControls/Missing.ascx", block.Properties["Html"]);
-            MigrationPages.ImportPage(new MigrationPageGroup());
         }
 
         [Fact]

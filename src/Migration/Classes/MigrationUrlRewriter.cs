@@ -65,7 +65,9 @@ namespace Migration.Classes
         public static string RewriteGenericContentItemsUrls()
         {
             CheckManagers();
-            return string.Format("Rewrote links in <b>{0}</b> generic content item(s).<br/>", RewriteItems(m_ContentManager.GetItems<ContentItem>()));
+            int count = RewriteItems(m_ContentManager.GetItems<ContentItem>());
+            m_ContentManager.SaveChanges();
+            return string.Format("Rewrote links in <b>{0}</b> generic content item(s).<br/>", count);
         }
 
         /// <summary>
@@ -75,7 +77,9 @@ namespace Migration.Classes
         public static string RewriteNewsItemsUrls()
         {
             CheckManagers();
-            return string.Format("Rewrote links in <b>{0}</b> news item(s).<br/>", RewriteItems(m_NewsManager.GetItems<NewsItem>()));
+            int count = RewriteItems(m_NewsManager.GetItems<NewsItem>());
+            m_NewsManager.SaveChanges();
+            return string.Format("Rewrote links in <b>{0}</b> news item(s).<br/>", count);
         }
 
         /// <summary>
@@ -85,7 +89,9 @@ namespace Migration.Classes
         public static string RewriteBlogItemsUrls()
         {
             CheckManagers();
-            return string.Format("Rewrote links in <b>{0}</b> blog post(s).<br/>", RewriteItems(m_BlogsManager.GetItems<BlogPost>()));
+            int count = RewriteItems(m_BlogsManager.GetItems<BlogPost>());
+            m_BlogsManager.SaveChanges();
+            return string.Format("Rewrote links in <b>{0}</b> blog post(s).<br/>", count);
         }
 
         /// <summary>
@@ -95,7 +101,9 @@ namespace Migration.Classes
         public static string RewriteEventItemsUrls()
         {
             CheckManagers();
-            return string.Format("Rewrote links in <b>{0}</b> event(s).<br/>", RewriteItems(m_EventsManager.GetItems<Event>()));
+            int count = RewriteItems(m_EventsManager.GetItems<Event>());
+            m_EventsManager.SaveChanges();
+            return string.Format("Rewrote links in <b>{0}</b> event(s).<br/>", count);
         }
 
         /// <summary>
@@ -112,6 +120,7 @@ namespace Migration.Classes
                     count++;
             }
 
+            m_PageManager.SaveChanges();
             return string.Format("Rewrote links in <b>{0}</b> template(s).<br/>", count);
         }
 
@@ -121,6 +130,7 @@ namespace Migration.Classes
         /// <returns>The log line with the number of pages changed</returns>
         public static string RewritePageUrls()
         {
+            CheckManagers();
             int count = 0;
             foreach (PageData page in MigrationSettings.CreatedPages)
             {
@@ -128,6 +138,7 @@ namespace Migration.Classes
                     count++;
             }
 
+            m_PageManager.SaveChanges();
             return string.Format("Rewrote links in <b>{0}</b> page(s).<br/>", count);
         }
 
