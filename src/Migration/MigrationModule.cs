@@ -1212,7 +1212,7 @@ namespace Migration
         #region Public Methods
         
         /// <summary>
-        /// On failure the client is closed here. On success it stays open for DoMigration and
+        /// On failure the client is aborted here. On success it stays open for DoMigration and
         /// EndMigration.
         /// </summary>
         public bool CheckService(string sourceUrl)
@@ -1221,7 +1221,7 @@ namespace Migration
 
             if (!serviceOk)
             {
-                m_ExportClient.Close();
+                m_ExportClient.Abort();
 
                 return false;
             }
@@ -1304,8 +1304,12 @@ namespace Migration
             MigrationLogger.AppendLogMessage(migratedObjectsCount);
             MigrationLogger.AppendNewLine();
 
-            // After this close, a further DoMigration needs a fresh CheckService.
-            m_ExportClient.Close();
+            // After this close, a further DoMigration needs a fresh CheckService. A client faulted
+            // by an earlier communication error can only be aborted.
+            if (m_ExportClient.State == CommunicationState.Faulted)
+                m_ExportClient.Abort();
+            else
+                m_ExportClient.Close();
         }
         #endregion
 

@@ -173,6 +173,7 @@ namespace Migration.Tests
 
             Assert.True(configManager.GetSection<AppearanceConfig>().FrontendThemes.ContainsKey("Corporate"));
             Assert.True(configManager.GetSection<ResourcesConfig>().Cultures.ContainsKey("de"));
+            Assert.False(MigrationSettings.IsSingleLanguage);
             Assert.Equal(".RadGrid_corporate { color: navy; }\n.GridRow_corporate td { padding: 2px; }\n", css);
         }
 

@@ -19,27 +19,27 @@ namespace Migration.Classes
         /// <param name="language">The language</param>
         public static void AddCommentsToGenericContent(Guid id, List<MigrationComment> comments, string language)
         {
-            var fluent = Telerik.Sitefinity.App.WorkWith();
-            foreach (var comment in comments)
+            using (var fluent = Telerik.Sitefinity.App.WorkWith())
             {
-                fluent.ContentItem(id)
-                .GetLive()
-                .Comment()
-                .CreateNew()
-                .Do(c =>
-                    {
-                        c.Content[language] = comment.Text;
-                        c.DateCreated = DateTime.UtcNow;
-                        c.AuthorName[language] = comment.Author;
-                        c.IpAddress = comment.IpAddress;
-                        c.Email = comment.Email;
-                        c.Website = comment.WebSite;
-                        c.Visible = comment.Visible;
-                    })
-                .Done();
+                foreach (var comment in comments)
+                {
+                    fluent.ContentItem(id)
+                    .GetLive()
+                    .Comment()
+                    .CreateNew()
+                    .Do(c =>
+                        {
+                            c.Content[language] = comment.Text;
+                            c.DateCreated = DateTime.UtcNow;
+                            c.AuthorName[language] = comment.Author;
+                            c.IpAddress = comment.IpAddress;
+                            c.Email = comment.Email;
+                            c.Website = comment.WebSite;
+                            c.Visible = comment.Visible;
+                        })
+                    .Done();
+                }
             }
-
-            fluent.Dispose();
         }
 
         /// <summary>
@@ -50,27 +50,27 @@ namespace Migration.Classes
         /// <param name="language">The language</param>
         public static void AddCommentsToNewsItem(Guid id, List<MigrationComment> comments, string language)
         {
-            var fluent = Telerik.Sitefinity.App.WorkWith();
-            foreach (var comment in comments)
+            using (var fluent = Telerik.Sitefinity.App.WorkWith())
             {
-                fluent.NewsItem(id)
-                .GetLive()
-                .Comment()
-                .CreateNew()
-                .Do(c =>
+                foreach (var comment in comments)
                 {
-                    c.Content[language] = comment.Text;
-                    c.DateCreated = DateTime.UtcNow;
-                    c.AuthorName[language] = comment.Author;
-                    c.IpAddress = comment.IpAddress;
-                    c.Email = comment.Email;
-                    c.Website = comment.WebSite;
-                    c.Visible = comment.Visible;
-                })
-                .Done();
+                    fluent.NewsItem(id)
+                    .GetLive()
+                    .Comment()
+                    .CreateNew()
+                    .Do(c =>
+                    {
+                        c.Content[language] = comment.Text;
+                        c.DateCreated = DateTime.UtcNow;
+                        c.AuthorName[language] = comment.Author;
+                        c.IpAddress = comment.IpAddress;
+                        c.Email = comment.Email;
+                        c.Website = comment.WebSite;
+                        c.Visible = comment.Visible;
+                    })
+                    .Done();
+                }
             }
-
-            fluent.Dispose();
         }
 
         /// <summary>
@@ -81,27 +81,27 @@ namespace Migration.Classes
         /// <param name="language">The language</param>
         public static void AddCommentsToBlogPost(Guid id, List<MigrationComment> comments, string language)
         {
-            var fluent = Telerik.Sitefinity.App.WorkWith();
-            foreach (var comment in comments)
+            using (var fluent = Telerik.Sitefinity.App.WorkWith())
             {
-                fluent.BlogPost(id)
-                .GetLive()
-                .Comment()
-                .CreateNew()
-                .Do(c =>
+                foreach (var comment in comments)
                 {
-                    c.Content[language] = comment.Text;
-                    c.DateCreated = DateTime.UtcNow;
-                    c.AuthorName[language] = comment.Author;
-                    c.IpAddress = comment.IpAddress;
-                    c.Email = comment.Email;
-                    c.Website = comment.WebSite;
-                    c.Visible = comment.Visible;
-                })
-                .Done();
+                    fluent.BlogPost(id)
+                    .GetLive()
+                    .Comment()
+                    .CreateNew()
+                    .Do(c =>
+                    {
+                        c.Content[language] = comment.Text;
+                        c.DateCreated = DateTime.UtcNow;
+                        c.AuthorName[language] = comment.Author;
+                        c.IpAddress = comment.IpAddress;
+                        c.Email = comment.Email;
+                        c.Website = comment.WebSite;
+                        c.Visible = comment.Visible;
+                    })
+                    .Done();
+                }
             }
-
-            fluent.Dispose();
         }
 
         /// <summary>
@@ -112,27 +112,27 @@ namespace Migration.Classes
         /// <param name="language">The language</param>
         public static void AddCommentsToEvent(Guid id, List<MigrationComment> comments, string language)
         {
-            var fluent = Telerik.Sitefinity.App.WorkWith();
-            foreach (var comment in comments)
+            using (var fluent = Telerik.Sitefinity.App.WorkWith())
             {
-                fluent.Event(id)
-                .GetLive()
-                .Comment()
-                .CreateNew()
-                .Do(c =>
+                foreach (var comment in comments)
                 {
-                    c.Content[language] = comment.Text;
-                    c.DateCreated = DateTime.UtcNow;
-                    c.AuthorName[language] = comment.Author;
-                    c.IpAddress = comment.IpAddress;
-                    c.Email = comment.Email;
-                    c.Website = comment.WebSite;
-                    c.Visible = comment.Visible;
-                })
-                .Done();
+                    fluent.Event(id)
+                    .GetLive()
+                    .Comment()
+                    .CreateNew()
+                    .Do(c =>
+                    {
+                        c.Content[language] = comment.Text;
+                        c.DateCreated = DateTime.UtcNow;
+                        c.AuthorName[language] = comment.Author;
+                        c.IpAddress = comment.IpAddress;
+                        c.Email = comment.Email;
+                        c.Website = comment.WebSite;
+                        c.Visible = comment.Visible;
+                    })
+                    .Done();
+                }
             }
-
-            fluent.Dispose();
         }
     }
 }

@@ -9,12 +9,12 @@ namespace Migration.Classes
     public static class MigrationCultures
     {
         /// <summary>
-        /// True when more than one culture is kept; MigrationSettings.IsSingleLanguage holds that
-        /// count check.
+        /// True when more than one culture is kept, that is when MigrationSettings.IsSingleLanguage
+        /// is false.
         /// </summary>
         public static bool IsMultilingual
         {
-            get { return MigrationSettings.IsSingleLanguage; }
+            get { return !MigrationSettings.IsSingleLanguage; }
         }
 
         /// <summary>

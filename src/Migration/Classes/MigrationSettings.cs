@@ -31,9 +31,9 @@ namespace Migration.Classes
         {
             get
             {
-                // True only when more than one culture is listed. Throws if Cultures has not been
+                // True unless more than one culture is listed. Throws if Cultures has not been
                 // assigned, since the static constructor leaves it null.
-                return Cultures.Count > 1;
+                return Cultures.Count <= 1;
             }
         }
 

@@ -65,10 +65,12 @@ namespace Migration.Classes
         public static void AddTagsToOrganizer(List<string> tags, OrganizerBase organizer, string language)
         {
             // The shared static manager may have lost its provider; a fresh manager is fetched
-            // before use.
+            // before use, with the taxonomies read again through it.
             if (m_TaxonomyManager.Provider == null)
             {
                 m_TaxonomyManager = TaxonomyManager.GetManager();                
+                m_TagsTaxonomy = m_TaxonomyManager.GetTaxonomies<FlatTaxonomy>().Single();
+                m_CategoriesTaxonomy = m_TaxonomyManager.GetTaxonomies<HierarchicalTaxonomy>().Where(t => t.Name == "Categories").Single();
             }
 
             for (int i = 0; i < tags.Count; i++)
@@ -126,6 +128,8 @@ namespace Migration.Classes
             if (m_TaxonomyManager.Provider == null)
             {
                 m_TaxonomyManager = TaxonomyManager.GetManager();
+                m_TagsTaxonomy = m_TaxonomyManager.GetTaxonomies<FlatTaxonomy>().Single();
+                m_CategoriesTaxonomy = m_TaxonomyManager.GetTaxonomies<HierarchicalTaxonomy>().Where(t => t.Name == "Categories").Single();
             }
 
             HierarchicalTaxon taxon = AddCategoryToTaxonomy(category, language);
