@@ -172,9 +172,7 @@ namespace Migration
                             // no template is named "DefaultBackend", and throws
                             // InvalidOperationException if more than one has that name. Either way
                             // the sub page is never published.
-                            Guid defautBackEndTemplateId = sf.Page().PageManager.GetTemplates().Where(t => t.Name == "DefaultBackend").SingleOrDefault().Id;
-
-                            draft.TemplateId = defautBackEndTemplateId;
+                            draft.TemplateId = sf.Page().PageManager.GetTemplates().Where(t => t.Name == "DefaultBackend").SingleOrDefault().Id;
 
                         }).Control().CreateNew(new BackendOverviewControl(), "Content").Done().Publish();
                 }
@@ -279,7 +277,7 @@ namespace Migration
                 OpenTimeout = new TimeSpan(1, 0, 0),
                 ReceiveTimeout = new TimeSpan(1, 0, 0),
                 SendTimeout = new TimeSpan(1, 0, 0),
-                MaxReceivedMessageSize = 2147483647,
+                MaxReceivedMessageSize = int.MaxValue,
                 MaxBufferSize = int.MaxValue,
                 ReaderQuotas =
                 {
@@ -363,9 +361,7 @@ namespace Migration
             {
                 try
                 {
-                    MigrationItemStatistics contentStatistics = messageWebMethodResult.GetBody<MigrationItemStatistics>();
-
-                    return contentStatistics;
+                    return messageWebMethodResult.GetBody<MigrationItemStatistics>();
                 }
                 catch (SerializationException se)
                 {

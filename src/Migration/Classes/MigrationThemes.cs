@@ -46,12 +46,10 @@ namespace Migration.Classes
             }
 
             AppearanceConfig appearanceConfig = m_ConfigManager.GetSection<AppearanceConfig>();
-            bool cotains;
 
             // The built-in "Basic" frontend and "Default" backend themes are added only when
             // missing, so that the imported themes sit beside them and not in their place.
-            cotains = appearanceConfig.FrontendThemes.ContainsKey("Basic");
-            if (!cotains)
+            if (!appearanceConfig.FrontendThemes.ContainsKey("Basic"))
             {
                 ThemeElement themeElement = new ThemeElement(appearanceConfig.FrontendThemes);
                 themeElement.Name = "Basic";
@@ -60,8 +58,7 @@ namespace Migration.Classes
                 appearanceConfig.FrontendThemes.Add(themeElement);
             }
 
-            cotains = appearanceConfig.BackendThemes.ContainsKey("Default");
-            if (!cotains)
+            if (!appearanceConfig.BackendThemes.ContainsKey("Default"))
             {
                 ThemeElement themeElement = new ThemeElement(appearanceConfig.BackendThemes);
                 themeElement.Name = "Default";
@@ -79,8 +76,7 @@ namespace Migration.Classes
                 string theme = themeContents[index].ThemeName;
                 // A theme already registered is skipped as a whole, so its folders and style
                 // sheets are never overwritten and a rerun does not duplicate it.
-                cotains = appearanceConfig.FrontendThemes.ContainsKey(theme);
-                if (cotains)
+                if (appearanceConfig.FrontendThemes.ContainsKey(theme))
                 {
                     MigrationLogger.AppendLogMessage(string.Format("Skipping \"<b>{0}</b>\", already exists.<br/>", theme));
                     continue;
