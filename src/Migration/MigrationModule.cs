@@ -1271,33 +1271,33 @@ namespace Migration
             }
 
             // rewrite generic content item urls
-            string migratedObjectsCount = MigrationUrlRewriter.RewriteGenericContentItemsUrls();
-            MigrationLogger.AppendLogMessage(migratedObjectsCount);
+            string rewriteLogMessage = MigrationUrlRewriter.RewriteGenericContentItemsUrls();
+            MigrationLogger.AppendLogMessage(rewriteLogMessage);
             MigrationLogger.AppendNewLine();
 
             // rewrite news urls
-            migratedObjectsCount = MigrationUrlRewriter.RewriteNewsItemsUrls();
-            MigrationLogger.AppendLogMessage(migratedObjectsCount);
+            rewriteLogMessage = MigrationUrlRewriter.RewriteNewsItemsUrls();
+            MigrationLogger.AppendLogMessage(rewriteLogMessage);
             MigrationLogger.AppendNewLine();
 
             // rewrite blog item urls
-            migratedObjectsCount = MigrationUrlRewriter.RewriteBlogItemsUrls();
-            MigrationLogger.AppendLogMessage(migratedObjectsCount);
+            rewriteLogMessage = MigrationUrlRewriter.RewriteBlogItemsUrls();
+            MigrationLogger.AppendLogMessage(rewriteLogMessage);
             MigrationLogger.AppendNewLine();
 
             // rewrite event item urls
-            migratedObjectsCount = MigrationUrlRewriter.RewriteEventItemsUrls();
-            MigrationLogger.AppendLogMessage(migratedObjectsCount);
+            rewriteLogMessage = MigrationUrlRewriter.RewriteEventItemsUrls();
+            MigrationLogger.AppendLogMessage(rewriteLogMessage);
             MigrationLogger.AppendNewLine();
 
             // rewrite template urls
-            migratedObjectsCount = MigrationUrlRewriter.RewriteTemplateUrls();
-            MigrationLogger.AppendLogMessage(migratedObjectsCount);
+            rewriteLogMessage = MigrationUrlRewriter.RewriteTemplateUrls();
+            MigrationLogger.AppendLogMessage(rewriteLogMessage);
             MigrationLogger.AppendNewLine();
 
             // rewrite pages urls
-            migratedObjectsCount = MigrationUrlRewriter.RewritePageUrls();
-            MigrationLogger.AppendLogMessage(migratedObjectsCount);
+            rewriteLogMessage = MigrationUrlRewriter.RewritePageUrls();
+            MigrationLogger.AppendLogMessage(rewriteLogMessage);
             MigrationLogger.AppendNewLine();
 
             // After this close, a further DoMigration needs a fresh CheckService. A client faulted
