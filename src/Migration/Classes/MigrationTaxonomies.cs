@@ -27,6 +27,20 @@ namespace Migration.Classes
         }
 
         /// <summary>
+        /// Checks the taxonomy manager. The shared static manager may have lost its provider; a
+        /// fresh manager is fetched before use, with the taxonomies read again through it.
+        /// </summary>
+        private static void CheckManagers()
+        {
+            if (m_TaxonomyManager.Provider == null)
+            {
+                m_TaxonomyManager = TaxonomyManager.GetManager();
+                m_TagsTaxonomy = m_TaxonomyManager.GetTaxonomies<FlatTaxonomy>().Single();
+                m_CategoriesTaxonomy = m_TaxonomyManager.GetTaxonomies<HierarchicalTaxonomy>().Where(t => t.Name == "Categories").Single();
+            }
+        }
+
+        /// <summary>
         /// Looks a tag up by Name and creates and saves it only when missing, so a repeated tag
         /// reuses one taxon. The lookup spans all flat taxa, not just the tags taxonomy.
         /// </summary>
@@ -64,14 +78,7 @@ namespace Migration.Classes
         /// <param name="organizer">Organizer to associate the taxa to.</param>
         public static void AddTagsToOrganizer(List<string> tags, OrganizerBase organizer, string language)
         {
-            // The shared static manager may have lost its provider; a fresh manager is fetched
-            // before use, with the taxonomies read again through it.
-            if (m_TaxonomyManager.Provider == null)
-            {
-                m_TaxonomyManager = TaxonomyManager.GetManager();                
-                m_TagsTaxonomy = m_TaxonomyManager.GetTaxonomies<FlatTaxonomy>().Single();
-                m_CategoriesTaxonomy = m_TaxonomyManager.GetTaxonomies<HierarchicalTaxonomy>().Where(t => t.Name == "Categories").Single();
-            }
+            CheckManagers();
 
             for (int i = 0; i < tags.Count; i++)
             {
@@ -125,12 +132,7 @@ namespace Migration.Classes
             if (string.IsNullOrEmpty(category))
                 return;
 
-            if (m_TaxonomyManager.Provider == null)
-            {
-                m_TaxonomyManager = TaxonomyManager.GetManager();
-                m_TagsTaxonomy = m_TaxonomyManager.GetTaxonomies<FlatTaxonomy>().Single();
-                m_CategoriesTaxonomy = m_TaxonomyManager.GetTaxonomies<HierarchicalTaxonomy>().Where(t => t.Name == "Categories").Single();
-            }
+            CheckManagers();
 
             HierarchicalTaxon taxon = AddCategoryToTaxonomy(category, language);
 
